@@ -83,5 +83,24 @@ public class Context : MonoBehaviour
 
     public enum AppearType { Door, Left, Right, Drop }
 
+    /// <summary>
+    /// Directions as the survivor's sprite sees them: the Left key sends ACTION_MOVE_LEFT (11),
+    /// which is Right here, and the survivor turns 180 degrees and walks the other way for it.
+    /// </summary>
+    public enum Control { None = 0, Right = 11, Left = 12, Up = 13, Down = 14 }
+
+    /// <summary>
+    /// The move codes Survivor.Update switches on.
+    /// </summary>
+    public enum State
+    {
+        Stand = 0, ClimbReady = 2, Hide = 6, TouchDown = 8, Falling = 9,
+        Walking = 11, WalkingHide = 12, ClimbingSide = 21, ClimbingHeight = 22, ClimbIng = 23,
+        CrawlReady = 31, CrawlingHide = 33, ClimbLadderUp = 41, ClimbLadderDown = 42,
+        ClimbEdgeUp = 44, ClimbEdgeDown = 45, PushRightReady = 51, PushLeftReady = 52,
+        PushRightIng = 53, PushLeftIng = 54, PullRightIng = 55, PullLeftIng = 56,
+        HideWalkRight = 61, HideWalkLeft = 62, WalkingMatch = 71, WalkingHideMatch = 72
+    }
+
     public static float ORTHOGRAPHICS_SIZE = 1f;
 }

@@ -14,6 +14,16 @@ public class GameData : Singleton<GameData>
     public string language_suffix = string.Empty;
 
     /// <summary>
+    /// Restores the saved progress and picks the text language ("K" for Korean, else "E") when the
+    /// instance is made.
+    /// </summary>
+    private void Awake()
+    {
+        SetLocalData(LocalDataManager.GetClearChapter(), LocalDataManager.GetContinueStage(), LocalDataManager.GetMatch());
+        language_suffix = Application.systemLanguage == SystemLanguage.Korean ? "K" : "E";
+    }
+
+    /// <summary>
     /// Adds to the count rather than replacing it, so a negative argument spends matches, and the
     /// new total is saved at once.
     /// </summary>

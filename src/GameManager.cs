@@ -25,6 +25,7 @@ public class GameManager : Context
     private void Awake()
     {
         Application.targetFrameRate = 30;
+        cam = transform;
     }
 
     public void SetStage(GameScene scene)

@@ -58,6 +58,11 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
 
     bool isReview;
 
+    /// <summary>
+    /// Replaces the lobby host names below when set, for example with "127.0.0.1".
+    /// </summary>
+    public string lobbyHost = string.Empty;
+
     public string GetUserKey()
     {
         return userKey;
@@ -110,6 +115,11 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
                 svcaID = "501";
                 s3IP = "test.lobby.example";
                 isDev = true;
+            }
+
+            if (!string.IsNullOrEmpty(lobbyHost))
+            {
+                s3IP = lobbyHost;
             }
 
             csock = GFNet.Create(s3IP, 9651, GFNetType.CLS, this, 25000, isDev, true, true);

@@ -310,7 +310,7 @@ namespace TORLATIA.Net.CSGFNet
     /// </summary>
     static GFNet()
     {
-      Json ej = new JsonObject();
+      JsonObject ej = new JsonObject();
       ej.Put(GFS_JSN_SUCC, false);
       ej.Put("resCode", -1);
       ej.Put("resMsg", "request timedout.");
@@ -1347,9 +1347,16 @@ namespace TORLATIA.Net.CSGFNet
       }
       public override void Run()
       {
-        // Exceptions from ConnectInternal are not caught on this thread, so a failed connect never
-        // calls the handler.
-        Json result = net.ConnectInternal(req);
+        // A failed connect ends this thread only; the handler is not called.
+        Json result;
+        try
+        {
+          result = net.ConnectInternal(req);
+        }
+        catch (Exception)
+        {
+          return;
+        }
         handler.Invoke(result);
       }
     }

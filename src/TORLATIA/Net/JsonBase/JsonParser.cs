@@ -57,10 +57,8 @@ namespace TORLATIA.Net.JsonBase
                     break;
                     
                 case 'u':
-                    sb.Append((char) HexToInt(input, index+1, 2));
-                    IncIndex(2);
-                    sb.Append((char) HexToInt(input, index+1, 2));
-                    IncIndex(2);
+                    sb.Append((char) HexToInt(input, index+1, 4));
+                    IncIndex(4);
                     break;
                     
                 default:
