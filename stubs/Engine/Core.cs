@@ -62,6 +62,14 @@ namespace UnityEngine
             else obj.destroyed = true;
         }
 
+        public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>(false).FirstOrDefault(); }
+
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
+        {
+            return Engine.objects.Where(g => !g.destroyed && (includeInactive || g.activeInHierarchy))
+                .SelectMany(g => g.components).OfType<T>().ToArray();
+        }
+
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject g = target as GameObject ?? (target as Component)?.gameObject;
@@ -91,6 +99,12 @@ namespace UnityEngine
         }
 
         public GameObject gameObject { get { return this; } }
+
+        /// <summary>The first active object with this name.</summary>
+        public static GameObject Find(string name)
+        {
+            return Engine.objects.FirstOrDefault(g => !g.destroyed && g.name == name && g.activeInHierarchy);
+        }
         public bool activeSelf { get { return activeSelfValue; } }
         public bool activeInHierarchy
         {

@@ -1,0 +1,75 @@
+using TORLATIA.Net.JsonBase;
+using Xunit;
+
+public class JsonTests
+{
+    const string Sample = "{\"name\": \"x y\", \"n\": 12, \"f\": 1.5, \"ok\": true, \"list\": [1, \"two\", {\"k\": \"v\"}], \"empty\": {}}";
+
+    [Fact]
+    public void ParsesSerializesAndPrettyPrintsTheSameTree()
+    {
+        JsonObject j = (JsonObject)Json.Parse(Sample);
+        Assert.Equal("x y", j.GetString("name"));
+        Assert.Equal(12, j.GetInt("n"));
+        Assert.Equal(12L, j.GetLong("n"));
+        Assert.Equal(1.5f, j.GetFloat("f"));
+        Assert.Equal(1.5, j.GetDouble("f"));
+        Assert.True(j.GetBoolean("ok"));
+        JsonArray list = (JsonArray)j.Get("list");
+        Assert.Equal(3, list.Size());
+        Assert.Equal(1, list.GetInt(0));
+        Assert.Equal("two", list.GetString(1));
+        Assert.Equal("v", ((JsonObject)list.Get(2)).GetString("k"));
+        Assert.Equal(0, j.Get("empty").Size());
+
+        string flat = j.ToJsonString();
+        Assert.Equal(flat, Json.Parse(flat).ToJsonString());
+        string pretty = j.ToJsonStringPretty();
+        Assert.Contains("\n", pretty);
+        Assert.Equal(flat, Json.Parse(pretty).ToJsonString());
+    }
+
+    [Fact]
+    public void EscapesRoundTripAndUnicodeEscapesGiveOneCharacterEach()
+    {
+        Assert.Equal("A\uD55C!", ((JsonObject)Json.Parse("{\"s\":\"\\u0041\\ud55c!\"}")).GetString("s"));
+        JsonObject o = new JsonObject();
+        o.Put("s", "q\"t/{x}[y]\\\n\t'");
+        Assert.Equal("q\"t/{x}[y]\\\n\t'", ((JsonObject)Json.Parse(o.ToJsonString())).GetString("s"));
+    }
+
+    [Fact]
+    public void DuplicateIsDeepAndRemoveTakesTheEntryOut()
+    {
+        JsonObject j = (JsonObject)Json.Parse(Sample);
+        JsonObject copy = (JsonObject)j.Duplicate();
+        ((JsonArray)copy.Get("list")).Remove(0);
+        Assert.Equal(3, ((JsonArray)j.Get("list")).Size());
+        Assert.Equal("x y", j.Remove("name").ToString().Trim('"'));
+        Assert.Null(j.Get("name"));
+        Assert.Equal("x y", copy.GetString("name"));
+        j.Clear();
+        Assert.Equal(0, j.Size());
+    }
+
+    [Fact]
+    public void MissingKeysGiveEmptyValues()
+    {
+        JsonObject j = new JsonObject();
+        Assert.Null(j.GetString("a"));
+        Assert.Equal(0, j.GetInt("a"));
+        Assert.False(j.GetBoolean("a"));
+        j.Put("b", false);
+        Assert.False(j.GetBoolean("b"));
+    }
+
+    [Theory]
+    [InlineData("{\"a\" 1}")]
+    [InlineData("[1, 2")]
+    [InlineData("{\"a\": 1")]
+    [InlineData("{\"a\": 1,}")]
+    public void BrokenTextThrowsJsonException(string text)
+    {
+        Assert.Throws<JsonException>(() => Json.Parse(text));
+    }
+}
