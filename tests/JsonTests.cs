@@ -1,3 +1,6 @@
+using System.Collections;
+using System.Linq;
+using System.Reflection;
 using TORLATIA.Net.JsonBase;
 using Xunit;
 
@@ -23,10 +26,19 @@ public class JsonTests
         Assert.Equal(0, j.Get("empty").Size());
 
         string flat = j.ToJsonString();
-        Assert.Equal(flat, Json.Parse(flat).ToJsonString());
+        Assert.Equal(Canon(j), Canon(Json.Parse(flat)));
         string pretty = j.ToJsonStringPretty();
         Assert.Contains("\n", pretty);
-        Assert.Equal(flat, Json.Parse(pretty).ToJsonString());
+        Assert.Equal(Canon(j), Canon(Json.Parse(pretty)));
+    }
+
+    // Object keys come out in hash order, so trees are compared with their keys sorted.
+    static string Canon(Json j)
+    {
+        if (j is JsonArray a) return "[" + string.Join(",", Enumerable.Range(0, a.Size()).Select(i => Canon(a.Get(i)))) + "]";
+        if (!(j is JsonObject o)) return j.ToJsonString();
+        var keys = ((Hashtable)typeof(JsonObject).GetField("data", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o)).Keys.Cast<string>().OrderBy(k => k);
+        return "{" + string.Join(",", keys.Select(k => k + ":" + Canon(o.Get(k)))) + "}";
     }
 
     [Fact]

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using Host;
+using Spine.Unity;
+using UnityEngine.SceneManagement;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -27,4 +30,26 @@ public abstract class EngineTest
     protected static string Text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
 
     protected static GameData Data { get { return Singleton<GameData>.Instance; } }
+}
+
+/// <summary>Helpers for tests that play a scene.</summary>
+public abstract class SceneTest : EngineTest
+{
+    protected static bool Playing(string clip)
+    {
+        return Singleton<SoundManager>.Instance.GetComponents<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == clip);
+    }
+
+    protected static string PopupText() { return Text("Text"); }
+
+    /// <summary>Loads the Game scene for a stage and waits until the survivor has walked in.</summary>
+    protected static Survivor StartStage(int chapter, int stage)
+    {
+        Data.SetContinueStage(chapter, stage);
+        SceneManager.LoadScene(Context.SCENE_GAME);
+        Engine.Run(Data.GetPreLoadingTime() + 2f);
+        return Play.Find<Survivor>();
+    }
+
+    protected static string Animation(Component c) { return c.GetComponent<SkeletonAnimation>().AnimationName; }
 }
