@@ -22,6 +22,8 @@ namespace Host
         readonly System.Random rng = new System.Random();
         volatile bool running = true;
 
+        public int RelayPort { get { return ((IPEndPoint)relay.LocalEndpoint).Port; } }
+
         /// <summary>The kinds of the packets the relay received, in order.</summary>
         public readonly List<char> Received = new List<char>();
 
@@ -67,7 +69,7 @@ namespace Host
             Json.Parse(Encoding.UTF8.GetString(body));
             JsonObject answer = new JsonObject();
             answer.Put("ipAddr", "127.0.0.1");
-            answer.Put("portNo", ((IPEndPoint)relay.LocalEndpoint).Port);
+            answer.Put("portNo", RelayPort);
             byte[] reply = Encoding.UTF8.GetBytes(answer.ToJsonString());
             StrUtils.Write(stream, StrUtils.ToHexBytes(reply.Length, 5));
             StrUtils.Write(stream, reply);
