@@ -954,9 +954,9 @@ public class Survivor : Context
             case State.Die:
                 break;
 
+            // Nothing is reserved on release, so a climb or action then ends standing.
             case State.Climb:
             case State.Action:
-                Reservation( type );
                 break;
 
             case State.Crawl:

@@ -122,7 +122,7 @@ namespace Host
             g.AddComponent<Rigidbody2D>();
             Survivor s = g.AddComponent<Survivor>();
             s.WalkSpd = 1f; s.HideSpd = 0.5f; s.PushSpd = 0.5f; s.PullSpd = 0.5f; s.CrawlSpd = 0.5f; s.LadderSpd = 1f;
-            Add<PolygonCollider2D>("Body", g.transform, tag: "Survivor");
+            Add<PolygonCollider2D>("SurvivorBody", g.transform, tag: "Survivor");
             s.holdPoint = Obj("HoldPoint", g.transform, -0.3f, 0.5f);
             s.matchAnimation = Add<SkeletonAnimation>("Match", g.transform);
             return g;
@@ -133,7 +133,7 @@ namespace Host
             GameObject root = Obj(name, stage, x, 0, "Box");
             Rigidbody2D body = root.AddComponent<Rigidbody2D>();
             body.bodyType = RigidbodyType2D.Kinematic;
-            GameObject trigger = Obj("Trigger", root.transform);
+            GameObject trigger = Obj(name + "_Trigger", root.transform);
             Obstacle(trigger, global::Obstacle.ObstacleType.Box);
             Box box = trigger.AddComponent<Box>();
             box.climbHeight = height; box.climbType = climb; box.pushType = push;
