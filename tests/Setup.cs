@@ -53,3 +53,33 @@ public abstract class SceneTest : EngineTest
 
     protected static string Animation(Component c) { return c.GetComponent<SkeletonAnimation>().AnimationName; }
 }
+
+/// <summary>A stage whose survivor has walked in, driven by keys, screen buttons, contacts and animation events.</summary>
+public abstract class SurvivorTest : SceneTest
+{
+    protected readonly Survivor s;
+    protected readonly SkeletonAnimation anim;
+
+    protected SurvivorTest()
+    {
+        Data.SetMatch(1);
+        s = StartStage(1, 2);
+        anim = s.GetComponent<SkeletonAnimation>();
+    }
+
+    protected float X { get { return s.transform.localPosition.x; } }
+    protected float Y { get { return s.transform.localPosition.y; } }
+    protected bool FacesRight { get { return (s.transform.rotation * Vector3.right).x > 0; } }
+
+    protected static void Hold(KeyCode key, float seconds) { Engine.Press(key); Engine.Run(seconds); }
+    protected static void Let(KeyCode key) { Engine.Release(key); Engine.Frame(); }
+    protected void Event(string name) { Play.Event(anim, name); }
+
+    /// <summary>Walks right (facing what lies ahead) into the named object, then stops.</summary>
+    protected void WalkInto(string other)
+    {
+        Hold(KeyCode.D, 0.2f);
+        Play.Touch(s, other);
+        Let(KeyCode.D);
+    }
+}
