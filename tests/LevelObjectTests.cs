@@ -94,9 +94,8 @@ public class LevelObjectTests : SurvivorTest
         Assert.False(lever.isOpen);
         sw.Close();
         Assert.True(sw.isOpen);
-        Door reversed = Get<Door>("Door");
-        reversed.isReverse = true;
-        Assert.False(reversed.IsLock());
+        door.isReverse = true;
+        Assert.False(door.IsLock());
     }
 
     [Fact]

@@ -22,7 +22,6 @@ public abstract class EngineTest
 
     protected EngineTest()
     {
-        Engine.Reset();
         PlayerPrefs.DeleteAll();
         Engine.Reset(true);
     }

@@ -76,7 +76,7 @@ namespace UnityEngine
             List<MonoBehaviour> live = new List<MonoBehaviour>();
             foreach (GameObject g in objects.ToArray())
                 if (!g.destroyed && g.activeInHierarchy) live.AddRange(g.components.OfType<MonoBehaviour>());
-            foreach (MonoBehaviour b in live.ToArray())
+            foreach (MonoBehaviour b in live)
             {
                 if (b.destroyed || !b.enabled || b.started) continue;
                 b.started = true;
