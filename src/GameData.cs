@@ -196,6 +196,7 @@ public class GameData : Singleton<GameData>
         // 클리어 챕터 증가 및 저장
         if (continueChapter - 1 > clearChapter)
         {
+            SetClearChapter(continueChapter - 1);
             LocalDataManager.SetClearChapter((continueChapter - 1) + "");
         }
 

@@ -509,7 +509,13 @@ public class Survivor : Context
                             Stand();
                         }
                         break;
+                    case AppearType.Door:
+                        rigidbody.WakeUp();
+                        Stand();
+                        break;
                     case AppearType.Drop:
+                        rigidbody.WakeUp();
+                        Drop();
                         break;
                 }
                 break;

@@ -67,6 +67,7 @@ public class Zombie : Context {
 	private void Start() {
 		animation.state.Event += OnEvent;
 		zombieDirection = 11;
+		survivor = FindObjectOfType<Survivor>();
 		Setting();
 	}
 	
@@ -79,6 +80,7 @@ public class Zombie : Context {
 				Rest();
 				break;
 			case State.Lie:
+				CalculateGoalX();
 				range.Sleep();
 				break;
 		}
@@ -192,6 +194,7 @@ public class Zombie : Context {
 			AdjustZAxis();
 
 			if (Tool.Abs(transform.localPosition.x - currentGoalX) < 0.1f) {
+				zombieDirection = (zombieDirection == 11) ? 12 : 11;
 				CalculateGoalX();
 				Rest();
 			}

@@ -30,7 +30,7 @@ public class GameDataTests : EngineTest
     [Fact]
     public void ClearMovesOnEndsChaptersAfterThreeFiveAndEightAndSaves()
     {
-        var rows = new[] { (1, 1, "1_2", "", "0"), (1, 3, "2_1", "Ending_1_3", "1"), (2, 5, "3_1", "", "2"), (3, 7, "3_8", "", "2"), (3, 8, "4_1", "Ending_3_8", "3") };
+        var rows = new[] { (1, 1, "1_2", "", "0"), (1, 3, "2_1", "Ending_1_3", "1"), (2, 5, "3_1", "", "2"), (3, 7, "3_8", "", "2"), (3, 8, "4_1", "Ending_3_8", "3"), (1, 3, "2_1", "Ending_1_3", "3") };
         foreach (var (chapter, stage, next, ending, cleared) in rows)
         {
             Data.SetContinueStage(chapter, stage);

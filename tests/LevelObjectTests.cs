@@ -223,6 +223,41 @@ public class LevelObjectTests : SurvivorTest
         Assert.False(lying.range.IsSleeping());
         Assert.Equal(Zombie.State.Rest, lying.state);
         Assert.Equal("Stand", z.AnimationName);
+        var (min, max) = Roam(lying, 12f);
+        Assert.InRange(min, 24.9f, 25.2f);
+        Assert.Equal(27f, max);
+    }
+
+    /// <summary>Runs the stage and gives the lowest and highest x the zombie reached.</summary>
+    static (float, float) Roam(Zombie zombie, float seconds)
+    {
+        float min = zombie.transform.localPosition.x, max = min;
+        for (float t = 0; t < seconds; t += 0.1f)
+        {
+            Engine.Run(0.1f);
+            min = System.Math.Min(min, zombie.transform.localPosition.x);
+            max = System.Math.Max(max, zombie.transform.localPosition.x);
+        }
+        return (min, max);
+    }
+
+    [Fact]
+    public void ARoamingZombieComesBackFromItsGoalAndPatrolsItsRange()
+    {
+        var (min, max) = Roam(Get<Zombie>("Zombie"), 25f);
+        Assert.InRange(min, 21.9f, 22.2f);
+        Assert.InRange(max, 25.8f, 26.1f);
+    }
+
+    [Fact]
+    public void LeavingALyingZombiesBodyMakesItSolidAndTheZombieDetectsTheSurvivor()
+    {
+        Zombie lying = Get<Zombie>("Zombie_Lying");
+        PolygonCollider2D body = lying.GetComponentInChildren<PolygonCollider2D>();
+        s.SendMessage("OnTriggerExit2D", body);
+        Assert.False(body.isTrigger);
+        Assert.Equal(Zombie.State.Detect, lying.state);
+        Assert.Equal("LookAround", lying.GetComponent<SkeletonAnimation>().AnimationName);
     }
 
     [Fact]

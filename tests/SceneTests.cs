@@ -121,4 +121,28 @@ public class SceneTests : SceneTest
         }
         finally { start.appearType = Context.AppearType.Left; }
     }
+
+    [Fact]
+    public void DoorAndDropStartsGiveControl()
+    {
+        StartPoint start = Resources.Load<GameObject>("Stage_1_2").GetComponentInChildren<StartPoint>();
+        try
+        {
+            start.appearType = Context.AppearType.Door;
+            Survivor survivor = StartStage(1, 2);
+            Assert.Equal("Stand", Animation(survivor));
+            survivor.Move(Context.ACTION_MOVE_RIGHT);
+            Assert.Equal("Walk", Animation(survivor));
+
+            start.appearType = Context.AppearType.Drop;
+            survivor = StartStage(1, 2);
+            Assert.Equal("Fall", Animation(survivor));
+            Play.Hit(survivor, "Land", 3f);
+            Play.Event(survivor.GetComponent<SkeletonAnimation>(), "End");
+            Assert.Equal("Stand", Animation(survivor));
+            survivor.Move(Context.ACTION_MOVE_RIGHT);
+            Assert.Equal("Walk", Animation(survivor));
+        }
+        finally { start.appearType = Context.AppearType.Left; }
+    }
 }

@@ -115,6 +115,9 @@ public class StageFlowTests : SceneTest
         Engine.Run(1f);
         Assert.Equal(Context.SCENE_CHAPTER, Engine.activeScene);
         Assert.Equal("Stage_2_1", Data.GetContinueStage());
+        ChapterScene chapters = Play.Find<ChapterScene>();
+        Assert.Equal("Chapter_2_Open", chapters.image_chapter_2.sprite.name);
+        Assert.True(chapters.clear_chapter_1.activeSelf);
     }
 
     [Fact]

@@ -99,14 +99,19 @@ public class UtilTests
         byte[] buf = new byte[32];
         int n = s.Read(buf, 0, buf.Length);
         Assert.Equal("hello, world", Encoding.ASCII.GetString(buf, 0, n));
-        Assert.Equal(-1, s.Read(buf, 0, buf.Length));
+        Assert.Equal(0, s.Read(buf, 0, buf.Length));
         Assert.Equal(12, s.Position);
         Assert.Throws<NotSupportedException>(() => s.Write(buf, 0, 1));
         s.Close();
         Assert.Equal(1, d.calls);
 
+        Assert.Equal("hello, world", new StreamReader(new ChunkedStream(new MemoryStream(wire), d)).ReadToEnd());
+
         ChunkedStream bytes = new ChunkedStream(new MemoryStream(wire), d);
-        Assert.Equal('h', bytes.ReadByte());
+        string read = "";
+        for (int b; (b = bytes.ReadByte()) >= 0; ) read += (char)b;
+        Assert.Equal("hello, world", read);
+        Assert.Equal(-1, bytes.ReadByte());
     }
 
     [Fact]

@@ -102,7 +102,7 @@ namespace TORLATIA.Net
                 int rlen = 0;
                 if (remain <= 0) {
                     rlen = ReadHeader();
-                    if (rlen < 0)
+                    if (rlen <= 0)
                         return -1;
                 }
                 remain--;
@@ -118,7 +118,7 @@ namespace TORLATIA.Net
                 if (remain <= 0) {
                     rlen = ReadHeader();
                     if (rlen < 0)
-                        return -1;
+                        return 0;
                 }
 
                 if (remain >= len) {
@@ -159,9 +159,6 @@ namespace TORLATIA.Net
                     }
                 }
 
-                if (ral == 0) {
-                    ral = -1;
-                }
                 return ral;
             }
         }
