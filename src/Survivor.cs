@@ -1278,12 +1278,16 @@ public class Survivor : Context
                 case 3: // 1
                     climbType = CLIMB_JUMP;
                     break;
+
+                // Any other difference has no climb, so the survivor stands as at no box.
+                default:
+                    Stand();
+                    return;
             }
 
             soundMgr.PlayEffectSound("Survivor_Box_Climb");
             // Maps the height difference 1, 2, 3 to index 0, 1, 2 of climbCoefficient and of the
-            // animation name; any other difference gives an index outside that array, which Update
-            // reads while climbing.
+            // animation name.
             climbCoefficientType = distance - 1;
             string str = string.Empty;
             switch ( climbCoefficientType ) 

@@ -104,6 +104,15 @@ public class SurvivorTests : SurvivorTest
         Let(KeyCode.D);
         Event("End");
         Assert.Equal("Stand", anim.AnimationName);
+
+        // A box as high as where the survivor stands is not climbed: it stands and can walk on.
+        Play.Touch(s, "Box_Middle_Trigger");
+        Hold(KeyCode.W, 0.1f);
+        Assert.Equal("Ready_Hold", anim.AnimationName);
+        Assert.Equal(1, s.GetComponent<Rigidbody2D>().gravityScale);
+        Let(KeyCode.W);
+        Hold(KeyCode.D, 0.1f);
+        Assert.Equal("Walk", anim.AnimationName);
     }
 
     [Fact]
