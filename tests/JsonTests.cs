@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using TORLATIA.Net.JsonBase;
@@ -48,6 +49,30 @@ public class JsonTests
         JsonObject o = new JsonObject();
         o.Put("s", "q\"t/{x}[y]\\\n\t'");
         Assert.Equal("q\"t/{x}[y]\\\n\t'", ((JsonObject)Json.Parse(o.ToJsonString())).GetString("s"));
+        // Other JSON readers take the text too.
+        Assert.Equal("q\"t/{x}[y]\\\n\t'", System.Text.Json.JsonDocument.Parse(o.ToJsonString()).RootElement.GetProperty("s").GetString());
+    }
+
+    [Fact]
+    public void NumbersUseAPointWhateverTheCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            JsonObject o = new JsonObject();
+            o.Put("d", 1.5);
+            o.Put("f", 2.25f);
+            Assert.Contains("\"1.5\"", o.ToJsonString());
+            Assert.Contains("\"2.25\"", o.ToJsonString());
+            JsonObject read = (JsonObject)Json.Parse("{\"d\":1.5,\"f\":2.25}");
+            Assert.Equal(1.5, read.GetDouble("d"));
+            Assert.Equal(2.25f, read.GetFloat("f"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

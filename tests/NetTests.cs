@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -8,6 +9,7 @@ using System.Threading;
 using Host;
 using TORLATIA.Net.CSGFNet;
 using TORLATIA.Net.JsonBase;
+using TORLATIA.Util;
 using UnityEngine;
 using Xunit;
 
@@ -34,25 +36,87 @@ public class NetTests : EngineTest
 
     class Handler : IGFNetEventHandler, IResponseHandler
     {
-        public int closed;
-        public Json reply;
+        public int closed, connects;
+        public Json reply, connected;
+        public Exception error;
         public void EventReceived(Json data) { }
         public Json RequestReceived(Json data) { return null; }
-        public void ExceptionOccurred(Exception e) { }
+        public void ExceptionOccurred(Exception e) { error = e; }
         public void ConnectionClosed() { closed++; }
         public void ResponseReceived(Json result) { reply = result; }
     }
 
-    static GFNet Client(Handler handler, int port = Lobby.BalancerPort)
+    static GFNet Client(Handler handler, int port = Lobby.BalancerPort, string host = "127.0.0.1")
     {
-        GFNet net = GFNet.Create("127.0.0.1", port, GFNetType.CLS, handler, 3000, false, true, true);
-        Json connected = null;
+        GFNet net = GFNet.Create(host, port, GFNetType.CLS, handler, 3000, false, true, true);
+        Connect(net, handler);
+        return net;
+    }
+
+    /// <summary>Connects and waits for the connect handler's one call.</summary>
+    static void Connect(GFNet net, Handler handler)
+    {
+        handler.connects = 0;
         JsonObject q = new JsonObject();
         q.Put("svcaId", "501");
-        q.Put("priId", "device-" + port);
-        net.Connect(q, r => connected = r);
-        WaitFor(() => connected != null, 2000);
-        return net;
+        q.Put("priId", "device-" + net.GetSvrport());
+        net.Connect(q, r => { handler.connected = r; handler.connects++; });
+        WaitFor(() => handler.connects > 0, 2000);
+    }
+
+    static int Port(TcpListener listener) { return ((IPEndPoint)listener.LocalEndpoint).Port; }
+
+    static string RelayAt(string ip, int port) { return "{\"ipAddr\":\"" + ip + "\",\"portNo\":\"" + port + "\"}"; }
+
+    /// <summary>A balancer that answers its callers in turn, each answer split inside its JSON when asked.</summary>
+    static int Balancer(IPAddress ip, bool split, params string[] answers)
+    {
+        TcpListener balancer = new TcpListener(ip, 0);
+        balancer.Start();
+        new Thread(() =>
+        {
+            try
+            {
+                foreach (string answer in answers)
+                {
+                    using TcpClient c = balancer.AcceptTcpClient();
+                    byte[] json = Encoding.UTF8.GetBytes(answer);
+                    byte[] frame = Encoding.ASCII.GetBytes(json.Length.ToString("X5")).Concat(json).ToArray();
+                    int half = split ? 10 : frame.Length;
+                    c.GetStream().Write(frame, 0, half);
+                    Thread.Sleep(200);
+                    c.GetStream().Write(frame, half, frame.Length - half);
+                    Thread.Sleep(500);
+                }
+            }
+            catch (Exception) { }
+            balancer.Stop();
+        }) { IsBackground = true }.Start();
+        return Port(balancer);
+    }
+
+    /// <summary>A relay that keeps each caller's packet kind and body as sent, and closes without a reply.</summary>
+    static TcpListener Silent(IPAddress ip, List<string> seen)
+    {
+        TcpListener relay = new TcpListener(ip, 0);
+        relay.Start();
+        new Thread(() =>
+        {
+            try
+            {
+                while (true)
+                {
+                    using TcpClient c = relay.AcceptTcpClient();
+                    byte[] head = new byte[38];
+                    StrUtils.Read(c.GetStream(), head);
+                    byte[] body = new byte[StrUtils.HexToLong(head, 33, 5)];
+                    StrUtils.Read(c.GetStream(), body);
+                    lock (seen) seen.Add((char)head[0] + Encoding.UTF8.GetString(body));
+                }
+            }
+            catch (Exception) { }
+        }) { IsBackground = true }.Start();
+        return relay;
     }
 
     [Fact]
@@ -130,25 +194,79 @@ public class NetTests : EngineTest
     }
 
     [Fact]
-    public void ABalancerAnswerOverTheLimitFailsTheConnect()
+    public void TheBalancerAnswerIsReadWholeAndOneOverTheLimitFailsTheConnect()
     {
         using Lobby lobby = new Lobby();
         foreach (int size in new[] { 65536, 65537 })
         {
-            TcpListener balancer = new TcpListener(IPAddress.Loopback, 0);
-            balancer.Start();
-            int port = ((IPEndPoint)balancer.LocalEndpoint).Port;
-            new Thread(() =>
-            {
-                using TcpClient c = balancer.AcceptTcpClient();
-                byte[] json = Encoding.UTF8.GetBytes(("{\"ipAddr\":\"127.0.0.1\",\"portNo\":\"" + lobby.RelayPort + "\"}").PadRight(size));
-                c.GetStream().Write(Encoding.ASCII.GetBytes(size.ToString("X5")).Concat(json).ToArray());
-                Thread.Sleep(500);
-            }) { IsBackground = true }.Start();
-            GFNet net = Client(new Handler(), port);
+            Handler handler = new Handler();
+            GFNet net = Client(handler, Balancer(IPAddress.Loopback, true, RelayAt("127.0.0.1", lobby.RelayPort).PadRight(size)));
             Assert.Equal(size <= 65536, net.IsRunning());
+            // A failed connect hands its handler the error reply.
+            if (size <= 65536) Assert.NotNull(((JsonObject)handler.connected).Get("users"));
+            else Assert.Equal(-1, ((JsonObject)handler.connected).GetInt("resCode"));
             net.Close();
-            balancer.Stop();
         }
+    }
+
+    [Fact]
+    public void AnIPv6NetAsksItsBalancerAndRelayOverIPv6()
+    {
+        FieldInfo ipv6 = typeof(GFNet).GetField("isIPv6", BindingFlags.NonPublic | BindingFlags.Static);
+        List<string> seen = new List<string>();
+        TcpListener relay = Silent(IPAddress.IPv6Loopback, seen);
+        ipv6.SetValue(null, true);
+        try
+        {
+            GFNet net = Client(new Handler(), Balancer(IPAddress.IPv6Loopback, false, RelayAt("::1", Port(relay))), "::1");
+            Assert.True(net.IsRunning());
+            Assert.True(WaitFor(() => seen.Count == 1));
+            Assert.Equal('C', seen[0][0]);
+            net.Close();
+        }
+        finally
+        {
+            ipv6.SetValue(null, false);
+            relay.Stop();
+        }
+    }
+
+    [Fact]
+    public void AReconnectWithoutAReplyGetsNoResultAndEncryptionCanBeSwitchedOff()
+    {
+        using Lobby lobby = new Lobby();
+        List<string> seen = new List<string>();
+        TcpListener silent = Silent(IPAddress.Loopback, seen);
+        Handler handler = new Handler();
+        GFNet net = Client(handler, Balancer(IPAddress.Loopback, false, RelayAt("127.0.0.1", lobby.RelayPort), RelayAt("127.0.0.1", Port(silent))));
+        Assert.NotNull(((JsonObject)handler.connected).Get("users"));
+        net.Close();
+
+        Connect(net, handler);
+        Assert.Equal(1, handler.connects);
+        Assert.Null(handler.connected);
+        Assert.True(net.IsRunning());
+        net.SetEncryption(false);
+        net.Request(Json.Parse("{\"requests\":[]}"), handler);
+        Assert.True(WaitFor(() => seen.Count == 2));
+        Assert.StartsWith("R{\"zipStr\"", seen[1]);
+        net.Close();
+        silent.Stop();
+    }
+
+    [Fact]
+    public void APausedNetKeepsItsConnection()
+    {
+        using Lobby lobby = new Lobby();
+        Handler handler = new Handler();
+        GFNet net = Client(handler);
+        FieldInfo suspended = typeof(GFNet).GetField("isSuspended", BindingFlags.NonPublic | BindingFlags.Instance);
+        suspended.SetValue(net, true);
+        Thread.Sleep(2500);
+        Assert.True(net.IsRunning());
+        Assert.Null(handler.error);
+        suspended.SetValue(net, false);
+        net.Close();
+        Assert.True(WaitFor(() => handler.closed == 1));
     }
 }

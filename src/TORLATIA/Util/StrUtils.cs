@@ -243,7 +243,7 @@ namespace TORLATIA.Util {
             }
             return sb.ToString();
         }
-        static readonly string ALPHANUMERIC = "0123456789abcdefghijhlmnopqrstuvwxyzABCDEFGHIJHLMNOPQRSTUVWXYZ";
+        static readonly string ALPHANUMERIC = "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ";
         public static string RandonAlphaNumeric(int len)
         {
             System.Random gen = new System.Random();

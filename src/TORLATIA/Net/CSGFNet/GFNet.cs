@@ -498,8 +498,8 @@ namespace TORLATIA.Net.CSGFNet
       lock (this)
       {
         // The balancer is asked only when no relay is known; Close and Initialize reset raddr and
-        // rport to force a new lookup.
-        if (raddr == null || rport == -1)
+        // rport to force a new lookup. An IPv6 net asks it through ConnectBalancerIPv6 below.
+        if (!isIPv6 && (raddr == null || rport == -1))
         {
           Socket socket = null;
           Stream stream = null;
@@ -523,9 +523,8 @@ namespace TORLATIA.Net.CSGFNet
               pkt = mos.ToArray();
               StrUtils.Write(stream, pkt);
               pkt = new byte[5];
-              // A single Read call may return fewer bytes than requested; the return value is not
-              // checked here.
-              stream.Read(pkt, 0, 5);
+              // The answer may arrive in pieces, so each part is read until its buffer is full.
+              StrUtils.Read(stream, pkt);
               long rawSize = StrUtils.HexToLong(pkt);
               // The reply length is checked before allocating, so a corrupt header cannot make the
               // client allocate more than 65536 bytes.
@@ -535,7 +534,7 @@ namespace TORLATIA.Net.CSGFNet
               }
               int size = (int)rawSize;
               pkt = new byte[size];
-              stream.Read(pkt, 0, size);
+              StrUtils.Read(stream, pkt);
               String resp = NETCHARSET.GetString(pkt);
               JsonObject rjsn = (JsonObject)Json.Parse(resp);
               raddr = rjsn.GetString("ipAddr");
@@ -574,8 +573,8 @@ namespace TORLATIA.Net.CSGFNet
       }
 
       Console.WriteLine("isIPv6 : " + isIPv6);
-      // The IPv6 lookup runs only when the IPv4 block above left raddr and rport unset. Its own
-      // check at the top makes it a no-op when a relay is already known.
+      // The IPv6 lookup takes the place of the IPv4 block above. Its own check at the top makes it
+      // a no-op when a relay is already known.
       if (isIPv6 == true)
         ConnectBalancerIPv6();
     }
@@ -609,7 +608,7 @@ namespace TORLATIA.Net.CSGFNet
               pkt = mos.ToArray();
               StrUtils.Write(stream, pkt);
               pkt = new byte[5];
-              stream.Read(pkt, 0, 5);
+              StrUtils.Read(stream, pkt);
               // Same 5-byte hex length frame as the IPv4 balancer path, and the same 65536-byte
               // limit on the reply.
               long rawSize = StrUtils.HexToLong(pkt);
@@ -619,7 +618,7 @@ namespace TORLATIA.Net.CSGFNet
               }
               int size = (int)rawSize;
               pkt = new byte[size];
-              stream.Read(pkt, 0, size);
+              StrUtils.Read(stream, pkt);
               String resp = NETCHARSET.GetString(pkt);
               JsonObject rjsn = (JsonObject)Json.Parse(resp);
               raddr = rjsn.GetString("ipAddr");
@@ -969,7 +968,8 @@ namespace TORLATIA.Net.CSGFNet
       {
         if (GFS_CMD_RECONN.Equals(cmd))
         {
-          Reconnect();
+          // Without an address in the command, the relay is asked of the balancer again.
+          Reconnect(evts.GetString(GFS_JSN_ADDR), evts.GetInt(GFS_JSN_PORT));
         }
         else if (GFS_CMD_USERINFO.Equals(cmd))
         {
@@ -977,13 +977,12 @@ namespace TORLATIA.Net.CSGFNet
           String ukey = evts.GetString(GFS_INT_UKEY);
           if (!StrUtils.IsNull(ckey))
           {
-            // Hashtable.Add throws if the key already exists, so a second userInfo command
-            // carrying the same key throws on the receive path.
-            variables.Add(GFS_INT_CKEY, ckey);
+            // A later userInfo command replaces the key it carries.
+            variables[GFS_INT_CKEY] = ckey;
           }
           if (!StrUtils.IsNull(ukey))
           {
-            variables.Add(GFS_INT_UKEY, ukey);
+            variables[GFS_INT_UKEY] = ukey;
           }
         }
         else
@@ -1152,19 +1151,13 @@ namespace TORLATIA.Net.CSGFNet
     public void SetEncryption(bool isEnc)
     {
       this.isEnc = isEnc;
-      if (this.isEnc && isZip)
-      {
-        isEncZip = true;
-      }
+      isEncZip = this.isEnc && isZip;
     }
 
     public void SetZip(bool isZip)
     {
       this.isZip = isZip;
-      if (isEnc && this.isZip)
-      {
-        isEncZip = true;
-      }
+      isEncZip = isEnc && this.isZip;
     }
 
     /// <summary>
@@ -1261,9 +1254,12 @@ namespace TORLATIA.Net.CSGFNet
             Thread.Sleep(1000);
             if (net.isSuspended)
             {
-              // Monitor.Wait needs the caller to hold the lock on this; it is not held here, so it
-              // throws. The exception is then handled by the catch below.
-              Monitor.Wait(this, net.timeout);
+              // A paused net waits up to its timeout before the next pass; Close wakes it through
+              // Terminate.
+              lock (this)
+              {
+                Monitor.Wait(this, net.timeout);
+              }
             }
             // A keep-alive goes out when GetCheckTime has passed: 10000 ms by default, 60000 ms
             // for GFNetCLS.
@@ -1347,7 +1343,7 @@ namespace TORLATIA.Net.CSGFNet
       }
       public override void Run()
       {
-        // A failed connect ends this thread only; the handler is not called.
+        // A failed connect ends this thread only, and reaches the handler as the shared error reply.
         Json result;
         try
         {
@@ -1355,7 +1351,7 @@ namespace TORLATIA.Net.CSGFNet
         }
         catch (Exception)
         {
-          return;
+          result = errRes;
         }
         handler.Invoke(result);
       }

@@ -62,8 +62,9 @@ namespace TORLATIA.Net.CSGFNet
       {
         conhost = host;
         conport = "" + port;
+        conns = null;
         // The connect packet has kind 'C'. Its reply, which also carries the session key when it
-        // is a 'D', is stored in conns.
+        // is a 'D', is stored in conns; it stays null when no reply comes.
         Requester req = new Requester(reqjsn, response1 =>
         {
           if (response1 != null)
@@ -272,6 +273,7 @@ namespace TORLATIA.Net.CSGFNet
           else
           {
             System.Console.WriteLine("else... throw new Exception");
+            socket.Close();
             throw new System.Exception("connect failed.");
           }
         }

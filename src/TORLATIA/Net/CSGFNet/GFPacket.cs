@@ -406,7 +406,10 @@ namespace TORLATIA.Net.CSGFNet
                     b = new byte[cond.blen];
                     StrUtils.Read(s, b);
                     BuildBody(cond, b, 0, cond.blen, isEnc, isDebug,isZip,isEncZip);
-                    cond.body = b;
+                    // 復号されたボディはそのまま残す．
+                    if (cond.body == null) {
+                        cond.body = b;
+                    }
                 }
                 return cond;
             } catch (GFNetException ex) {

@@ -27,7 +27,7 @@ namespace TORLATIA.Net.JsonBase
                         break;
                         
                     case '\'':
-                        sb.Append("\\'");
+                        sb.Append(c);
                         break;
                         
                     case '\t':
@@ -43,19 +43,19 @@ namespace TORLATIA.Net.JsonBase
                         break;
                         
                     case '{':
-                        sb.Append("\\{");
+                        sb.Append(c);
                         break;
                         
                     case '}':
-                        sb.Append("\\}");
+                        sb.Append(c);
                         break;
                         
                     case '[':
-                        sb.Append("\\[");
+                        sb.Append(c);
                         break;
                         
                     case ']':
-                        sb.Append("\\]");
+                        sb.Append(c);
                         break;
                         
                     case '/':

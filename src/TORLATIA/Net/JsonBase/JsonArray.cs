@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 using System.Collections;
 
 namespace TORLATIA.Net.JsonBase
@@ -100,11 +101,11 @@ namespace TORLATIA.Net.JsonBase
         }
         
         public void Add(float value) {
-            Add(Convert.ToString(value));
+            Add(Convert.ToString(value, CultureInfo.InvariantCulture));
         }
         
         public void Add(double value) {
-            Add(Convert.ToString(value));
+            Add(Convert.ToString(value, CultureInfo.InvariantCulture));
         }
         
         public void Add(bool value) {

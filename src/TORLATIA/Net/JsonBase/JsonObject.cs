@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 using System.Collections;
 
 namespace TORLATIA.Net.JsonBase
@@ -93,11 +94,11 @@ namespace TORLATIA.Net.JsonBase
         }
         
         public void Put(Object key,float value) {
-            Put(key,String.Empty + value);
+            Put(key,value.ToString(CultureInfo.InvariantCulture));
         }
         
         public void Put(Object key,double value) {
-            Put(key,String.Empty + value);
+            Put(key,value.ToString(CultureInfo.InvariantCulture));
         }
         
         public void Put(Object key,bool value) {

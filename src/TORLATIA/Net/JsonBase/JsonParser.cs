@@ -56,6 +56,14 @@ namespace TORLATIA.Net.JsonBase
                     sb.Append('\n');
                     break;
                     
+                case 'b':
+                    sb.Append('\b');
+                    break;
+                    
+                case 'f':
+                    sb.Append('\f');
+                    break;
+                    
                 case 'u':
                     sb.Append((char) HexToInt(input, index+1, 4));
                     IncIndex(4);

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 
 namespace TORLATIA.Net.JsonBase
 {
@@ -45,15 +46,18 @@ namespace TORLATIA.Net.JsonBase
         }
         
         public float GetFloat() {
-            return (float) Convert.ToDouble(GetString());
+            return (float) Convert.ToDouble(GetString(), CultureInfo.InvariantCulture);
         }
         
         public double GetDouble() {
-            return Convert.ToDouble(GetString());
+            return Convert.ToDouble(GetString(), CultureInfo.InvariantCulture);
         }
         
         public bool GetBool () {
             String value = GetString();
+            if (value.Length == 0) {
+                return false;
+            }
             char c=value[0];
             return "TtYy1".IndexOf(c) > -1;
         }
@@ -67,11 +71,11 @@ namespace TORLATIA.Net.JsonBase
         }
         
         public void Set(float value) {
-            Set(String.Empty+value);
+            Set(value.ToString(CultureInfo.InvariantCulture));
         }
         
         public void Set(double value) {
-            Set(String.Empty+value);
+            Set(value.ToString(CultureInfo.InvariantCulture));
         }
         
         public void Set(bool value) {
