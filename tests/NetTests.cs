@@ -82,10 +82,10 @@ public class NetTests : EngineTest
                     using TcpClient c = balancer.AcceptTcpClient();
                     byte[] json = Encoding.UTF8.GetBytes(answer);
                     byte[] frame = Encoding.ASCII.GetBytes(json.Length.ToString("X5")).Concat(json).ToArray();
-                    int half = split ? 10 : frame.Length;
-                    c.GetStream().Write(frame, 0, half);
+                    int first = split ? 10 : frame.Length;
+                    c.GetStream().Write(frame, 0, first);
                     Thread.Sleep(200);
-                    c.GetStream().Write(frame, half, frame.Length - half);
+                    c.GetStream().Write(frame, first, frame.Length - first);
                     Thread.Sleep(500);
                 }
             }
