@@ -28,7 +28,7 @@ public class ButtonPopup : DefaultPopup
 		// Each case sets text, layout and button sprites per language, then the two action codes.
 		// A language suffix other than "E" or "K" skips the layout but still assigns the codes.
 		switch(popupType){
-		case 0:
+		case POPUP_TYPE_EXIT:
 			switch (Singleton<GameData>.Instance.language_suffix) {
 	            case "E":
 	                SetText("E");
@@ -63,10 +63,10 @@ public class ButtonPopup : DefaultPopup
 	        }
 			// Action codes are interpreted by the listener; for example ChapterScene treats 0 as
 			// close and 3 as start the chosen chapter.
-			btn1_type = 8;
-			btn2_type = 0;
+			btn1_type = POPUP_NOTIFY_EXIT;
+			btn2_type = POPUP_NOTIFY_CLOSE;
 			break;
-		case 1:
+		case POPUP_TYPE_CONTINUE:
 			switch (Singleton<GameData>.Instance.language_suffix) {
 	            case "E":
 	                SetText("E");
@@ -95,10 +95,10 @@ public class ButtonPopup : DefaultPopup
 					btn2.SetNativeSize ();
 	                break;
 	        }
-			btn1_type = 1;
-			btn2_type = 2;
+			btn1_type = POPUP_NOTIFY_ADVERTISEMENT;
+			btn2_type = POPUP_NOTIFY_START;
 			break;
-		case 2:
+		case POPUP_TYPE_RESTART:
 			switch (Singleton<GameData>.Instance.language_suffix) {
 	            case "E":
 	                SetText("E");
@@ -128,10 +128,10 @@ public class ButtonPopup : DefaultPopup
 	                break;
 	        }
 			// Type 2 is the chapter restart confirmation: Start reports 3, Cancel reports 0.
-			btn1_type = 3;
-			btn2_type = 0;
+			btn1_type = POPUP_NOTIFY_RESTART;
+			btn2_type = POPUP_NOTIFY_CLOSE;
 			break;
-		case 3:
+		case POPUP_TYPE_MATCH:
     		switch (Singleton<GameData>.Instance.language_suffix) {
 	            case "E":
 	                SetText("E");
@@ -160,10 +160,10 @@ public class ButtonPopup : DefaultPopup
 					btn2.SetNativeSize ();
 	                break;
 	        }
-			btn1_type = 1;
-			btn2_type = 5;
+			btn1_type = POPUP_NOTIFY_ADVERTISEMENT;
+			btn2_type = POPUP_NOTIFY_NOTHANKS;
 			break;
-		case 4:
+		case POPUP_TYPE_PAUSE:
 			switch (Singleton<GameData>.Instance.language_suffix) {
 	            case "E":
 	                SetText("E");
@@ -192,10 +192,10 @@ public class ButtonPopup : DefaultPopup
 					btn2.SetNativeSize ();
 	                break;
 	        }
-			btn1_type = 4;
-			btn2_type = 7;
+			btn1_type = POPUP_NOTIFY_BACK;
+			btn2_type = POPUP_NOTIFY_REPLAY;
 			break;
-		case 7:
+		case POPUP_TYPE_REVIEW:
 			switch (Singleton<GameData>.Instance.language_suffix) {
 	            case "E":
 	                SetText("E");
@@ -224,8 +224,8 @@ public class ButtonPopup : DefaultPopup
 					btn2.SetNativeSize ();
 	                break;
 	        }
-			btn1_type = 9;
-			btn2_type = 0;
+			btn1_type = POPUP_NOTIFY_REVIEW;
+			btn2_type = POPUP_NOTIFY_CLOSE;
 			break;
 		}
 		// The listener is assigned last, so a click before SetButtonPopup runs would hit a null
@@ -256,7 +256,7 @@ public class ButtonPopup : DefaultPopup
     /// The close button always reports 0, independent of popup type.
     /// </summary>
     public void ButtonClose(){
-		listener.Notify (0);
+		listener.Notify (POPUP_NOTIFY_CLOSE);
 	}
 
 	public void Button1(){

@@ -62,17 +62,17 @@ public class ChapterScene : DefaultScene,PopupListener{
 	public void GoChapter1(){
 		soundMgr.PlayEffectSound ("UI_Touch");
 		chosenChapter = 1;
-		popupMgr.OpenButtonPopup (2,this);
+		popupMgr.OpenButtonPopup (POPUP_TYPE_RESTART,this);
 	}
 
 	public void GoChapter2(){
 		soundMgr.PlayEffectSound ("UI_Touch");
-		popupMgr.OpenMessagePopup (9, 0, this);
+		popupMgr.OpenMessagePopup (POPUP_TYPE_GOPRO, 0, this);
 	}
 
 	public void GoChapter3(){
 		soundMgr.PlayEffectSound ("UI_Touch");
-		popupMgr.OpenMessagePopup (9, 0, this);
+		popupMgr.OpenMessagePopup (POPUP_TYPE_GOPRO, 0, this);
 	}
 
 	/// <summary>
@@ -80,10 +80,10 @@ public class ChapterScene : DefaultScene,PopupListener{
 	/// </summary>
 	public void Notify(int type){
 		switch(type){
-		case 0:
+		case POPUP_NOTIFY_CLOSE:
 			popupMgr.ClosePopup ();
 			break;
-		case 3:
+		case POPUP_NOTIFY_RESTART:
 			popupMgr.ClosePopup ();
 			// Unsubscribe before leaving the scene so the static event does not keep this scene
 			// alive.
@@ -96,7 +96,7 @@ public class ChapterScene : DefaultScene,PopupListener{
 			break;
 		// Sent by the timed free version notice; after it closes, the paid version's store page
 		// opens.
-		case 11:
+		case POPUP_NOTIFY_GOPRO:
 			popupMgr.ClosePopup ();
 			string url = string.Empty;
 			url = "market://details?id=com.lanridex.SilentWorldPro"; 

@@ -90,16 +90,16 @@ public class Context : MonoBehaviour
     public enum Control { None = 0, Right = 11, Left = 12, Up = 13, Down = 14 }
 
     /// <summary>
-    /// The move codes Survivor.Update switches on.
+    /// The move codes Survivor.Update switches on; Right and Left are named as in Control.
     /// </summary>
     public enum State
     {
         Stand = 0, ClimbReady = 2, Hide = 6, TouchDown = 8, Falling = 9,
-        Walking = 11, WalkingHide = 12, ClimbingSide = 21, ClimbingHeight = 22, ClimbIng = 23,
-        CrawlReady = 31, CrawlingHide = 33, ClimbLadderUp = 41, ClimbLadderDown = 42,
+        WalkingRight = 11, WalkingLeft = 12, ClimbingSide = 21, ClimbingHeight = 22, ClimbIng = 23,
+        CrawlingRight = 31, CrawlingLeft = 33, ClimbLadderUp = 41, ClimbLadderDown = 42,
         ClimbEdgeUp = 44, ClimbEdgeDown = 45, PushRightReady = 51, PushLeftReady = 52,
         PushRightIng = 53, PushLeftIng = 54, PullRightIng = 55, PullLeftIng = 56,
-        HideWalkRight = 61, HideWalkLeft = 62, WalkingMatch = 71, WalkingHideMatch = 72
+        HideWalkRight = 61, HideWalkLeft = 62, WalkingMatchRight = 71, WalkingMatchLeft = 72
     }
 
     public static float ORTHOGRAPHICS_SIZE = 1f;

@@ -25,7 +25,7 @@ public class MessagePopup : DefaultPopup {
 	public void SetMessagePopup(int popupType,int match,PopupListener l)
 	{
 		switch(popupType){
-		case 5:
+		case POPUP_TYPE_CLOSE:
 			switch (Singleton<GameData>.Instance.language_suffix) {
 	            case "E":
 	                SetText("E");
@@ -40,9 +40,9 @@ public class MessagePopup : DefaultPopup {
 					text.transform.localPosition = new Vector3 (0f, -2f, 0f);
 	                break;
 	        }
-			notifyType = 0;
+			notifyType = POPUP_NOTIFY_CLOSE;
 			break;
-		case 6:
+		case POPUP_TYPE_REWARD:
 			switch (Singleton<GameData>.Instance.language_suffix) {
 	            case "E":
 	                SetText("E");
@@ -57,9 +57,9 @@ public class MessagePopup : DefaultPopup {
 					text.transform.localPosition = new Vector3 (0f, -2f, 0f);
 	                break;
 	        }
-			notifyType = 6;
+			notifyType = POPUP_NOTIFY_REWARD;
 			break;
-		case 8:
+		case POPUP_TYPE_FAILADS:
 			switch (Singleton<GameData>.Instance.language_suffix) {
 	            case "E":
 	                SetText("E");
@@ -75,9 +75,9 @@ public class MessagePopup : DefaultPopup {
 	                break;
 	        }
 			// Types 8 and 9 report codes 10 and 11, which differ from the popup type numbers.
-			notifyType = 10;
+			notifyType = POPUP_NOTIFY_FAILADS;
 			break;
-		case 9:
+		case POPUP_TYPE_GOPRO:
 			switch (Singleton<GameData>.Instance.language_suffix) {
 	            case "E":
 	                SetText("E");
@@ -92,7 +92,7 @@ public class MessagePopup : DefaultPopup {
 					text.transform.localPosition = new Vector3 (0f, -2f, 0f);
 	                break;
 	        }
-			notifyType = 11;
+			notifyType = POPUP_NOTIFY_GOPRO;
 			break;
 		}
 		listener = l;

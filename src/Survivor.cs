@@ -195,11 +195,11 @@ public class Survivor : Context
                 {
                     case "Y":
                         // Animation events switch the climb between vertical and horizontal
-                        // motion; 22 and 21 are the move codes Update uses for those phases.
-                        moveType = 22;
+                        // motion, through the move codes Update uses for those phases.
+                        moveType = (int)Context.State.ClimbingHeight;
                         break;
                     case "X":
-                        moveType = 21;
+                        moveType = (int)Context.State.ClimbingSide;
                         break;
                     case "End":
                         switch ( climbType )
@@ -223,7 +223,7 @@ public class Survivor : Context
 
             case "Crawl_Ready":
                 state = State.Crawl;
-                moveType = 32;
+                moveType = ACTION_MOVE_CRAWL_STOP;
                 animation.loop = true;
                 animation.AnimationName = "Crawl";
                 // Crawling starts paused at timeScale 0; MoveCrawl resumes it with 1 when a
@@ -265,12 +265,12 @@ public class Survivor : Context
                 {
                     case (int)Context.Control.Down:
                         animation.timeScale = 1;
-                        moveType = 42;
+                        moveType = (int)Context.State.ClimbLadderDown;
                         break;
 
                     default:
                         animation.timeScale = 0;
-                        moveType = 43;
+                        moveType = ACTION_MOVE_LADDER_STOP;
                         break;
                 }
                 break;
@@ -537,17 +537,17 @@ public class Survivor : Context
                 CheckFall(); // 낙하 체크
                 switch ( moveType ) 
                 {
-                    // 7 is the standing-with-match code set by Match and StopMatch; it recovers
-                    // breath like standing.
-                    case 7:
+                    // ACTION_MATCH is the standing-with-match code set by Match and StopMatch; it
+                    // recovers breath like standing.
+                    case ACTION_MATCH:
                     case (int)Context.State.Stand:
                         SetBreathe( -0.3f );
                         break;
 
-                    case (int)Context.State.Walking:
-                    case (int)Context.State.WalkingHide:
-                    case (int)Context.State.WalkingMatch:
-                    case (int)Context.State.WalkingHideMatch:
+                    case (int)Context.State.WalkingRight:
+                    case (int)Context.State.WalkingLeft:
+                    case (int)Context.State.WalkingMatchRight:
+                    case (int)Context.State.WalkingMatchLeft:
                         SetBreathe( -0.2f );
                         Transfer( Vector3.right, WalkSpd );
                         AdjustZAxis();
@@ -569,8 +569,8 @@ public class Survivor : Context
                     case (int)Context.State.ClimbIng:
                         break;
 
-                    case (int)Context.State.CrawlReady:
-                    case (int)Context.State.CrawlingHide:
+                    case (int)Context.State.CrawlingRight:
+                    case (int)Context.State.CrawlingLeft:
                         SetBreathe( -0.1f );
                         Transfer( Vector3.right, CrawlSpd );
                         break;
@@ -747,13 +747,13 @@ public class Survivor : Context
             case (int)Context.Control.Right: // Right
                 Direction((int)Context.Control.Right);                    
                 animation.timeScale = 1;
-                moveType = 31;                
+                moveType = (int)Context.State.CrawlingRight;                
                 break;
 
             case (int)Context.Control.Left: // Left
                 Direction((int)Context.Control.Left);
                 animation.timeScale = 1;
-                moveType = 33;                
+                moveType = (int)Context.State.CrawlingLeft;                
                 break;
         }
     }
@@ -768,12 +768,12 @@ public class Survivor : Context
         {
             case (int)Context.Control.Up: // Up
                 animation.timeScale = 1;
-                moveType = 41;
+                moveType = (int)Context.State.ClimbLadderUp;
                 break;
 
             case (int)Context.Control.Down: // Down
                 animation.timeScale = 1;
-                moveType = 42;
+                moveType = (int)Context.State.ClimbLadderDown;
                 break;
         }
     }
@@ -793,7 +793,7 @@ public class Survivor : Context
                         {                                
                             MoveHoldSound(true);
                             Walk("Push_Heavy");
-                            moveType = 51;
+                            moveType = (int)Context.State.PushRightReady;
                         } else 
                         {
                             // Pushing away from a push-only box drops it and starts walking in the
@@ -810,13 +810,13 @@ public class Survivor : Context
                             Direction((int)Context.Control.Right);  
                             MoveHoldSound(true);
                             Walk("Push");
-                            moveType = 53;
+                            moveType = (int)Context.State.PushRightIng;
                         } else 
                         {      
                             Direction((int)Context.Control.Left);                            
                             MoveHoldSound(true);
                             Walk("Pull");
-                            moveType = 55;
+                            moveType = (int)Context.State.PullRightIng;
                         }
                         break;
                 }
@@ -830,7 +830,7 @@ public class Survivor : Context
                         {     
                             MoveHoldSound(true);
                             Walk("Push_Heavy");
-                            moveType = 52;
+                            moveType = (int)Context.State.PushLeftReady;
                         } else 
                         {
                             Leave();
@@ -845,13 +845,13 @@ public class Survivor : Context
                             Direction((int)Context.Control.Left);
                             MoveHoldSound(true);
                             Walk("Push");
-                            moveType = 54;
+                            moveType = (int)Context.State.PushLeftIng;
                         } else 
                         {              
                             Direction((int)Context.Control.Right);
                             MoveHoldSound(true);
                             Walk("Pull");
-                            moveType = 56;
+                            moveType = (int)Context.State.PullLeftIng;
                         }
                         break;
                 }
@@ -893,13 +893,13 @@ public class Survivor : Context
             case (int)Context.Control.Right:  // Right
                 Direction((int)Context.Control.Right);
                 Walk("Hide_Move");
-                moveType = 61;
+                moveType = (int)Context.State.HideWalkRight;
                 break;
 
             case (int)Context.Control.Left: // Left
                 Direction((int)Context.Control.Left);
                 Walk("Hide_Move");
-                moveType = 62;
+                moveType = (int)Context.State.HideWalkLeft;
                 break;
         }
     }
@@ -915,13 +915,13 @@ public class Survivor : Context
             case (int)Context.Control.Right: // Right
                 Direction((int)Context.Control.Right);
                 Walk("Walk_Light");
-                moveType = 71;
+                moveType = (int)Context.State.WalkingMatchRight;
                 break;
 
             case (int)Context.Control.Left: // Left
                 Direction((int)Context.Control.Left);
                 Walk("Walk_Light");
-                moveType = 72;
+                moveType = (int)Context.State.WalkingMatchLeft;
                 break;
         }
     }
@@ -1016,12 +1016,12 @@ public class Survivor : Context
         {
             case (int)Context.Control.Right: // Right
                 animation.timeScale = 0;
-                moveType = 32;                
+                moveType = ACTION_MOVE_CRAWL_STOP;                
                 break;
 
             case (int)Context.Control.Left: // Left
                 animation.timeScale = 0;
-                moveType = 32;                
+                moveType = ACTION_MOVE_CRAWL_STOP;                
                 break;
         }
     }
@@ -1030,20 +1030,20 @@ public class Survivor : Context
     // 사다리 등반 중 멈췄을 경우
     private void StopLadder( int type ) 
     {
-        // While leaving the ladder at the top (44) or entering it from the top (45), releasing a
+        // While leaving the ladder at the top or entering it from the top, releasing a
         // key must not freeze the scripted animation.
-        if ( moveType == 44 || moveType == 45 ) return;
+        if ( moveType == (int)Context.State.ClimbEdgeUp || moveType == (int)Context.State.ClimbEdgeDown ) return;
 
         switch ( type ) 
         {
             case (int)Context.Control.Up: // Up
                 animation.timeScale = 0;
-                moveType = 43;
+                moveType = ACTION_MOVE_LADDER_STOP;
                 break;
 
             case (int)Context.Control.Down: // Down
                 animation.timeScale = 0;
-                moveType = 43;
+                moveType = ACTION_MOVE_LADDER_STOP;
                 break;
         }
     }
@@ -1058,14 +1058,14 @@ public class Survivor : Context
                 MoveHoldSound(false);
                 animation.loop = false;
                 animation.AnimationName = "Hold";            
-                moveType = 5;                
+                moveType = ACTION_HOLD;                
                 break;
 
             case (int)Context.Control.Left: // Left
                 MoveHoldSound(false);
                 animation.loop = false;
                 animation.AnimationName = "Hold";           
-                moveType = 5;                
+                moveType = ACTION_HOLD;                
                 break;
         }
     }
@@ -1079,17 +1079,17 @@ public class Survivor : Context
             case (int)Context.Control.Right: // Right
                 Direction((int)Context.Control.Right);                   
                 Walk("Hide_Move");               
-                moveType = 61;
+                moveType = (int)Context.State.HideWalkRight;
                 break;
 
             case (int)Context.Control.Left: // Left
                 Direction((int)Context.Control.Left);                   
                 Walk("Hide_Move");               
-                moveType = 62;
+                moveType = (int)Context.State.HideWalkLeft;
                 break;
 
             default:
-                moveType = 6;
+                moveType = (int)Context.State.Hide;
                 animation.loop = false;
                 animation.AnimationName = "Hide_Stop";
                 break;
@@ -1105,19 +1105,19 @@ public class Survivor : Context
             case (int)Context.Control.Right: // Right
                 Direction((int)Context.Control.Right);                   
                 Walk("Walk_Light");               
-                moveType = 71;
+                moveType = (int)Context.State.WalkingMatchRight;
                 break;
 
             case (int)Context.Control.Left: // Left
                 Direction((int)Context.Control.Left);                   
                 Walk("Walk_Light");               
-                moveType = 72;
+                moveType = (int)Context.State.WalkingMatchLeft;
                 break;
 
             default:
                 animation.loop = true;
                 animation.AnimationName = "Stand_Light";
-                moveType = 7;
+                moveType = ACTION_MATCH;
                 break;
         }
     }
@@ -1143,15 +1143,15 @@ public class Survivor : Context
             default:
                 switch ( type ) 
                 {
-                    case 5: // Hold
+                    case ACTION_HOLD:
                         Hold( isStart );
                         break;
 
-                    case 6: // Hide
+                    case ACTION_HIDE:
                         Hide( isStart );
                         break;
 
-                    case 7: // Match
+                    case ACTION_MATCH:
                         Match( isStart );
                         break;
                 }
@@ -1202,8 +1202,8 @@ public class Survivor : Context
             animation.loop = true;
             animation.AnimationName = "Stand";            
         }
-        // 0 is the standing move code Update handles with breath recovery.
-        moveType = 0;
+        // Stand is the move code Update handles with breath recovery.
+        moveType = (int)Context.State.Stand;
     }
 
     // 걷기
@@ -1348,7 +1348,7 @@ public class Survivor : Context
         if ( isLadderEdge ) return;
 
         state = State.Ladder;
-        moveType = 41;
+        moveType = (int)Context.State.ClimbLadderUp;
         // Snaps horizontally onto the ladder and lifts 0.1 so the ground contact ends before
         // gravity is switched off.
         transform.localPosition = new Vector3( ladderLocX, 
@@ -1385,7 +1385,7 @@ public class Survivor : Context
         if ( characterDirection == holdDirection ) 
         {
             state = State.Climb;
-            moveType = 34;
+            moveType = ACTION_MOVE_CRAWL_READY;
             animation.loop = false;
             animation.AnimationName = "Crawl_Ready";
         }
@@ -1397,7 +1397,7 @@ public class Survivor : Context
         // Action state blocks movement input; Move and Stop only record it through Reservation
         // until the animation's events finish the descent.
         state = State.Action;
-        moveType = 45;
+        moveType = (int)Context.State.ClimbEdgeDown;
         // Trigger collider lets the body pass through the ladder top; the "Climb_Ladder_Down"
         // event turns solid collision back on.
         collider.isTrigger = true;
@@ -1418,7 +1418,7 @@ public class Survivor : Context
             {
                 switch ( holdType )
                 {
-                    case 1:  case 2:// 상자 밀기 : 당기기
+                    case HOLD_PUSHONLY: case HOLD_PUSHANDPULL: // 상자 밀기 : 당기기
                         if ( holdObject != null ) 
                         {   
                             soundMgr.PlayEffectSound ("Survivor_Hold");
@@ -1433,12 +1433,12 @@ public class Survivor : Context
                         }   
                         break;
 
-                    case 3: // 트랩
+                    case HOLD_ACTION_TRAP: // 트랩
                         state = State.Action;
 					    soundMgr.PlayEffectSound ("Survivor_Hold");
-                        // Lock state 0 plays the opening animation; any other state plays the
+                        // A locked trap plays the opening animation; any other state plays the
                         // closing one.
-                        if ( (int)holdTrap.lockState == 0 ) 
+                        if ( holdTrap.lockState == Trap.LockState.Lock ) 
                         {
                             animation.loop = false;
                             animation.AnimationName = "Trap_Open";
@@ -1450,20 +1450,20 @@ public class Survivor : Context
                         break;
 
                     // No state change here, so the wall push can be interrupted by movement input.
-                    case 4: // 밀 수 있는 벽
+                    case HOLD_ACTION_SIDEWALL: // 밀 수 있는 벽
 					    soundMgr.PlayEffectSound ("Survivor_Hold");
                         animation.loop = false;
                         animation.AnimationName = "Push_WeakColumn";
                         break;
 
-                    case 5: // 스위치
+                    case HOLD_LEVER_SWITCH: // 스위치
                         state = State.Action;
 					    soundMgr.PlayEffectSound ("Survivor_Hold");
                         animation.loop = false;
                         animation.AnimationName = "Control_Switch";
                         break;
 
-                    case 6: // 레버
+                    case HOLD_LEVER_LEVER: // 레버
                         state = State.Action;
 					    soundMgr.PlayEffectSound ("Survivor_Hold");
                         if ( holdLever.isOpen ) 
@@ -1520,7 +1520,7 @@ public class Survivor : Context
         if ( isStart ) 
         {
             state = State.Hide;
-            moveType = 6;
+            moveType = (int)Context.State.Hide;
             animation.loop = false;
             animation.AnimationName = "Hide";
         } else 
@@ -1558,7 +1558,7 @@ public class Survivor : Context
             // A match is spent only when the count is above zero; otherwise the key does nothing.
             if ( Singleton<GameData>.Instance.GetMatch() > 0 ) 
             {
-                moveType = 7;
+                moveType = ACTION_MATCH;
                 Singleton<GameData>.Instance.SetMatch(-1);
                 gameMgr.SetMatchCnt();
 
@@ -1604,13 +1604,13 @@ public class Survivor : Context
         {
             case "Edge":
                 isLadderEdge = true;
-                // Reaching the ladder edge while climbing up (41) plays the climb-off animation;
+                // Reaching the ladder edge while climbing up plays the climb-off animation;
                 // the collider becomes a trigger so the body can pass the edge geometry.
-                if ( moveType == 41 ) 
+                if ( moveType == (int)Context.State.ClimbLadderUp ) 
                 {
                     state = State.Action;               
                     collider.isTrigger = true;
-                    moveType = 44;
+                    moveType = (int)Context.State.ClimbEdgeUp;
                     animation.loop = false;
                     animation.AnimationName = "Climb_Ladder_Stand";
                 }
@@ -1896,7 +1896,7 @@ public class Survivor : Context
                 if ( state == State.Crawl ) 
                 {
                     state = State.Climb;
-                    moveType = 35;
+                    moveType = ACTION_MOVE_CRAWL_STAND;
                     animation.loop = false;
                     animation.AnimationName = "Crawl_Stand";
                 }

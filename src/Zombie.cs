@@ -66,7 +66,7 @@ public class Zombie : Context {
 	
 	private void Start() {
 		animation.state.Event += OnEvent;
-		zombieDirection = 11;
+		zombieDirection = ACTION_MOVE_LEFT;
 		survivor = FindObjectOfType<Survivor>();
 		Setting();
 	}
@@ -149,8 +149,9 @@ public class Zombie : Context {
 		
 		currentRestTime -= Time.deltaTime;
 		if (currentRestTime <= 0.0f) {
-			// Face the goal before walking: 11 means the goal is on the left and keeps rotation 0.
-			zombieDirection = (currentGoalX < transform.localPosition.x) ? 11 : 12;
+			// Face the goal before walking: ACTION_MOVE_LEFT means the goal is on the left and keeps
+			// rotation 0.
+			zombieDirection = (currentGoalX < transform.localPosition.x) ? ACTION_MOVE_LEFT : ACTION_MOVE_RIGHT;
 			CheckDirection();
 			
 			CalculateRoamingCycle();
@@ -160,13 +161,13 @@ public class Zombie : Context {
 	
 	private void CalculateGoalX() {
 		// The goal lies RoamingRange past the start point, plus up to a tenth of it scaled by
-		// Exceptionally; direction 11 puts it on the negative side. Example: firstX 10,
-		// RoamingRange 4, Exceptionally 0.5, direction 11 gives a goal between 5.8 and 6.
-		currentGoalX = firstX + ((RoamingRange + ((RoamingRange / 10.0f) * Random.Range(0.0f, Exceptionally))) * ((zombieDirection == 11) ? -1 : 1));
+		// Exceptionally; ACTION_MOVE_LEFT puts it on the negative side. Example: firstX 10,
+		// RoamingRange 4, Exceptionally 0.5, ACTION_MOVE_LEFT gives a goal between 5.8 and 6.
+		currentGoalX = firstX + ((RoamingRange + ((RoamingRange / 10.0f) * Random.Range(0.0f, Exceptionally))) * ((zombieDirection == ACTION_MOVE_LEFT) ? -1 : 1));
 	}
 	
 	private void CheckDirection() {
-		transform.rotation = Quaternion.Euler(0.0f, (zombieDirection == 11) ? 0.0f : 180.0f, 0.0f);
+		transform.rotation = Quaternion.Euler(0.0f, (zombieDirection == ACTION_MOVE_LEFT) ? 0.0f : 180.0f, 0.0f);
 	}
 
 	private void CalculateRoamingCycle() {
@@ -194,7 +195,7 @@ public class Zombie : Context {
 			AdjustZAxis();
 
 			if (Tool.Abs(transform.localPosition.x - currentGoalX) < 0.1f) {
-				zombieDirection = (zombieDirection == 11) ? 12 : 11;
+				zombieDirection = (zombieDirection == ACTION_MOVE_LEFT) ? ACTION_MOVE_RIGHT : ACTION_MOVE_LEFT;
 				CalculateGoalX();
 				Rest();
 			}
@@ -230,7 +231,7 @@ public class Zombie : Context {
 	}
 	
 	private void CheckChaseDirection() {
-		zombieDirection = (survivor.gameObject.transform.localPosition.x < transform.localPosition.x) ? 11 : 12;
+		zombieDirection = (survivor.gameObject.transform.localPosition.x < transform.localPosition.x) ? ACTION_MOVE_LEFT : ACTION_MOVE_RIGHT;
 		CheckDirection();
 	}
 	
