@@ -98,8 +98,7 @@ public class ChapterScene : DefaultScene,PopupListener{
 		// opens.
 		case POPUP_NOTIFY_GOPRO:
 			popupMgr.ClosePopup ();
-			string url = string.Empty;
-			url = "market://details?id=com.lanridex.SilentWorldPro"; 
+			string url = "market://details?id=com.lanridex.SilentWorldPro";
 			Application.OpenURL (url);
 			break;
 		}

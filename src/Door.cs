@@ -33,8 +33,6 @@ public class Door : MonoBehaviour
     /// </summary>
     public bool IsLock()
     {
-        bool lockState = false;
-
         if(masterLever == null)
         {
             return false;

@@ -58,7 +58,7 @@ public class PopupManager : Context {
 		obj.transform.SetParent (this.gameObject.transform);
 		obj.transform.localScale = new Vector3 (1f, 1f, 1f);
 		DefaultPopup defaultPopup = obj.GetComponent<DefaultPopup> ();
-		obj.GetComponent<DefaultPopup> ().Init ();
+		defaultPopup.Init ();
 		Singleton<SoundManager>.Instance.PlayEffectSound ("UI_Popup");
 		// The popup is pushed after Init, at the same index its cover used, so both share
 		// curPopupNo.

@@ -107,8 +107,6 @@ public class Survivor : Context
     private Rigidbody2D rigidbody;
     private SoundManager soundMgr;
 
-    private static System.Collections.Generic.Dictionary<string, int> bb = null;
-
     // 손 위치
     public GameObject holdPoint;
 
@@ -482,7 +480,7 @@ public class Survivor : Context
     // 숨기 상태 체크
     public bool IsHide()
     {
-        return (state == State.Hide || state == State.HideWalk) ? true : false;
+        return state == State.Hide || state == State.HideWalk;
     }
 
     // 이동 상태별 처리
@@ -679,7 +677,7 @@ public class Survivor : Context
                 break;
 
             default:                
-                MoveDefault( (int)type );		
+                MoveDefault( type );		
                 break;
         }
     }
@@ -1812,7 +1810,7 @@ public class Survivor : Context
                 // Control values are 10-based and moveType still holds a raw Control value at this
                 // point, e.g. moveType 11 gives 1 + 10 = 11; a state code such as 53 would give 13
                 // instead.
-                holdDirection = (int)( (int)moveType % 10 ) + 10;
+                holdDirection = moveType % 10 + 10;
                 break;
 
             case Obstacle.ObstacleType.SideWall:
@@ -1821,7 +1819,7 @@ public class Survivor : Context
                 canHold = true;
                 // Same facing derivation as for traps, so the wall is used only when facing the
                 // way the character was last moving.
-                holdDirection = (int)( (int)moveType % 10 ) + 10;
+                holdDirection = moveType % 10 + 10;
                 break;
 
             case Obstacle.ObstacleType.Lever:
@@ -1842,7 +1840,7 @@ public class Survivor : Context
                 }
                 // Same facing derivation as for traps; it only yields a Control value while
                 // moveType holds one.
-                holdDirection = (int)( (int)moveType % 10 ) + 10;
+                holdDirection = moveType % 10 + 10;
                 break;
 
             case Obstacle.ObstacleType.Zombie:

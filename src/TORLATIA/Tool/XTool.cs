@@ -101,8 +101,7 @@ namespace TORLATIA.Tool
         public static T getResource<T>(string path) where T : class
         {
 
-            UnityEngine.Object prefab = (UnityEngine.Object)Resources.Load(path);
-            T resource = null;
+            UnityEngine.Object prefab = Resources.Load(path);
 
             if (prefab == null)
             {
@@ -110,9 +109,7 @@ namespace TORLATIA.Tool
             }
 
             // Every call makes a new instance; the result is null if the clone is not a T.
-            resource = UnityEngine.Object.Instantiate(prefab) as T;
-
-            return resource;
+            return UnityEngine.Object.Instantiate(prefab) as T;
         }
 
 

@@ -814,7 +814,7 @@ namespace TORLATIA.Net.CSGFNet
         String funcId = jo.GetString("funcId");
         for (int j = 0; j < GFS_REQ_APNDR.Length; j++)
         {
-          String[] arr = (String[])GFS_REQ_APNDR[j];
+          String[] arr = GFS_REQ_APNDR[j];
           if (arr[0].Equals(svcId) && arr[1].Equals(funcId))
           {
             lock (reqsave)
@@ -827,7 +827,7 @@ namespace TORLATIA.Net.CSGFNet
         }
         for (int j = 0; j < GFS_REQ_RMVR.Length; j++)
         {
-          String[] arr = (String[])GFS_REQ_RMVR[j];
+          String[] arr = GFS_REQ_RMVR[j];
           if (arr[0].Equals(svcId) && arr[1].Equals(funcId))
           {
             lock (reqsave)

@@ -239,8 +239,7 @@ namespace TORLATIA.Net.CSGFNet
                 if (blen > 0 && body != null) {
                     StrUtils.Write(baos, body);
                 }
-                byte[] data = baos.ToArray();
-                return data;
+                return baos.ToArray();
             } catch (Exception ex) {
                 throw new GFNetException("write failed.", ex);
             }
@@ -254,7 +253,7 @@ namespace TORLATIA.Net.CSGFNet
                 
                 //暗号化式圧縮をはずす
                 if(isEncZip) {
-                    String bodyStr=(String)((JsonObject)pkt.jsn).GetString("encZipStr");
+                    String bodyStr=((JsonObject)pkt.jsn).GetString("encZipStr");
                     if(bodyStr!=null) {                    
                         if (isDebug) {
                             try {
@@ -274,7 +273,7 @@ namespace TORLATIA.Net.CSGFNet
                     String bodyStr;
                     if (isEnc) {
                         //Json内に暗号化した情報が入っているときは、暗号化文字を取り出す．
-                        bodyStr=(String)((JsonObject)pkt.jsn).GetString("encStr");
+                        bodyStr=((JsonObject)pkt.jsn).GetString("encStr");
                         if (bodyStr!=null) {
                             if (isDebug) {
                                 try {
@@ -294,7 +293,7 @@ namespace TORLATIA.Net.CSGFNet
                     
                     //圧縮を取り外す
                     bool zipSw = isZip;
-                    bodyStr=(String)((JsonObject)pkt.jsn).GetString("zipStr");
+                    bodyStr=((JsonObject)pkt.jsn).GetString("zipStr");
                     if (bodyStr!=null) {
                         zipSw=true;                      
                     }
