@@ -46,9 +46,9 @@ public class GameData : Singleton<GameData>
         return clearChapter;
     }
 
-    public void SetContinueStage(int map, int stage)
+    public void SetContinueStage(int chapter, int stage)
     {
-        this.continueChapter = map;
+        this.continueChapter = chapter;
         this.continueStage = stage;
     }
 

@@ -207,14 +207,14 @@ public class GameManager : Context
     /// </summary>
     public void UpdatePositionCamera(float xDir, float yDir, float spd)
     {
-        float freeX = xDir * spd * Time.deltaTime;
-        float freeY = yDir * spd * Time.deltaTime;
+        float moveX = xDir * spd * Time.deltaTime;
+        float moveY = yDir * spd * Time.deltaTime;
 
         print(cam + ", " + newLocalPos);
 
         newLocalPos = cam.localPosition;
-        newLocalPos.x -= freeX;
-        newLocalPos.y -= freeY;
+        newLocalPos.x -= moveX;
+        newLocalPos.y -= moveY;
 
         cam.localPosition = newLocalPos;
     }

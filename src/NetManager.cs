@@ -94,12 +94,12 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
             recKey = null;
             stayMon = null;
 
-            string s3IP = "lobby.example";
+            string lobbyAddr = "lobby.example";
             bool isDev = false;
             // A review build points at the test lobby while still using the platform's service id.
             if (isReview)
             {
-                s3IP = "test.lobby.example";
+                lobbyAddr = "test.lobby.example";
             }
 
             if (Application.platform == RuntimePlatform.IPhonePlayer)
@@ -113,16 +113,16 @@ public class NetManager : Singleton<NetManager>, IGFNetEventHandler
             else
             {
                 svcaID = "501";
-                s3IP = "test.lobby.example";
+                lobbyAddr = "test.lobby.example";
                 isDev = true;
             }
 
             if (!string.IsNullOrEmpty(lobbyHost))
             {
-                s3IP = lobbyHost;
+                lobbyAddr = lobbyHost;
             }
 
-            csock = GFNet.Create(s3IP, 9651, GFNetType.CLS, this, 25000, isDev, true, true);
+            csock = GFNet.Create(lobbyAddr, 9651, GFNetType.CLS, this, 25000, isDev, true, true);
 
             JsonObject q = new JsonObject();
             q.Put("appId", appId);

@@ -31,8 +31,8 @@ public class PopupManager : Context {
 			return;
 		}
 		isPopupOpen = true;
-		GameObject tempObject1 = Resources.Load("ButtonPopup",typeof(GameObject)) as GameObject;
-		GameObject popup = Instantiate (tempObject1, tempObject1.transform.position, tempObject1.transform.rotation);
+		GameObject prefab = Resources.Load("ButtonPopup",typeof(GameObject)) as GameObject;
+		GameObject popup = Instantiate (prefab, prefab.transform.position, prefab.transform.rotation);
 		popup.GetComponent<ButtonPopup> ().SetButtonPopup (popupType, listener);
 		OpenPopup ("BUTTON_"+popupType, popup,true);
 	}
@@ -43,8 +43,8 @@ public class PopupManager : Context {
 			return;
 		}
 		isPopupOpen = true;
-		GameObject tempObject1 = Resources.Load("MessagePopup",typeof(GameObject)) as GameObject;
-		GameObject popup = Instantiate (tempObject1, tempObject1.transform.position, tempObject1.transform.rotation);
+		GameObject prefab = Resources.Load("MessagePopup",typeof(GameObject)) as GameObject;
+		GameObject popup = Instantiate (prefab, prefab.transform.position, prefab.transform.rotation);
 		popup.GetComponent<MessagePopup> ().SetMessagePopup (popupType, cnt, listener);
 		OpenPopup ("MESSAGE_"+popupType, popup,true);
 	}

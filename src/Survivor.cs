@@ -123,7 +123,7 @@ public class Survivor : Context
     }
 
     // 피격자 초기 설정
-    public void SetManager( GameManager mgr, GameObject map, StartPoint startPoint ) 
+    public void SetManager( GameManager mgr, GameObject stage, StartPoint startPoint ) 
     {
         cam = mgr.transform;
         appearType = startPoint.appearType;
@@ -136,7 +136,7 @@ public class Survivor : Context
 
         gameMgr = mgr;
         SetBreathe(0);
-        stage = map;
+        this.stage = stage;
         state = State.Wait;
         // Physics is paused until Appear finishes so gravity does not move the character while
         // waiting.
@@ -1911,8 +1911,8 @@ public class Survivor : Context
                 break;
 
             case Obstacle.ObstacleType.ZombieLie:
-                Zombie zoombi = collider.GetComponentInParent<Zombie>();
-                zoombi.WakeUp();
+                Zombie zombie = collider.GetComponentInParent<Zombie>();
+                zombie.WakeUp();
                 break;
         }
     }
