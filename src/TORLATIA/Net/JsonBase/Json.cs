@@ -26,10 +26,6 @@ namespace TORLATIA.Net.JsonBase
                         sb.Append("\\\"");
                         break;
                         
-                    case '\'':
-                        sb.Append(c);
-                        break;
-                        
                     case '\t':
                         sb.Append("\\t");
                         break;
@@ -40,22 +36,6 @@ namespace TORLATIA.Net.JsonBase
                         
                     case '\n':
                         sb.Append("\\n");
-                        break;
-                        
-                    case '{':
-                        sb.Append(c);
-                        break;
-                        
-                    case '}':
-                        sb.Append(c);
-                        break;
-                        
-                    case '[':
-                        sb.Append(c);
-                        break;
-                        
-                    case ']':
-                        sb.Append(c);
                         break;
                         
                     case '/':
